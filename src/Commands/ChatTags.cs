@@ -195,7 +195,7 @@ namespace ZenteZo.Commands
                             sb.AppendLine("");
 
                             sb.AppendLine("<size=26><color=white>Tag Color: </color>" +
-                                $"<color={tag.Color}>" + tag.Title + "</color>");
+                                $"<color={tag.Color}>" + tag.Color + "</color>");
 
                             sb.AppendLine("<size=26><color=white>Show in Chat: </color>" +
                                 $"<color={tag.Color}>" + tag.ShowTagInChat.ToString() + "</color>");

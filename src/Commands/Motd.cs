@@ -274,7 +274,7 @@ namespace ZenteZo.Commands
                     if (correctMotdFile == true)
                     {
                         //Overwrite the message.txt file
-                        File.WriteAllText(Defaults.configDefaultPath + ZenteZoPlugin.motdSettings.FileName, message); //append raw message
+                        File.WriteAllText(Defaults.txtsDefaultPath + ZenteZoPlugin.motdSettings.FileName, message); //append raw message
                         // Reload picks up the new text so later MOTD displays use it without a
                         // restart.
                         ZenteZoPlugin.Reload(); //Update message

@@ -524,7 +524,7 @@ namespace ZenteZo.Commands
                     // issuer sees both the success message and the error.
                     Helpers.Shortcuts.Chat.SendPlayerConf(user, true,
                         Text.Con("Changed the owner of the deed: ",plot.Deed.UILinkContent(),
-                        " from ",old.UILink()," to new owner ",newOwner.UILink()));
+                        " from ",old.UILink()," to new owner ",(newOwner ?? user).UILink()));
 
                     try
                     {
@@ -761,7 +761,7 @@ namespace ZenteZo.Commands
 
                 if (vehicles is null || vehicles.Count == 0)
                 {
-                    Errors.ErrorCannotFindVehiclesUser(user, command, null);
+                    Errors.ErrorCannotFindVehiclesUser(user, command, originalOwner);
                     return;
                 }
                 else if (vehicles is not null && vehicles.Count > 0)

@@ -43,7 +43,7 @@ namespace ZenteZo.Commands
                     {
                         // The whole message replaces the file content. The Reload that follows
                         // refreshes ZenteZoPlugin.rulesContent, which welbeto-Rules displays.
-                        File.WriteAllText(Defaults.configDefaultPath + ZenteZoPlugin.rulesSettings.FileName, message);
+                        File.WriteAllText(Defaults.txtsDefaultPath + ZenteZoPlugin.rulesSettings.FileName, message);
                         ZenteZoPlugin.Reload();
 
                         Text.WriteLine(Text.Con("Successfully wrote new Rules to file", " Command issued by ", user.Name), true);

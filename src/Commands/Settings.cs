@@ -88,7 +88,7 @@ namespace ZenteZo.Commands
                     {
                         // The write only happens if the changelog file already passes validation,
                         // so this command cannot create a missing file.
-                        File.WriteAllText((Defaults.configDefaultPath + ZenteZoPlugin.serverChangelogSettings.FileName), message);
+                        File.WriteAllText((Defaults.txtsDefaultPath + ZenteZoPlugin.serverChangelogSettings.FileName), message);
                         // Reload runs straight after the write so that the cached changelog shown
                         // by /welbeto-ShowLog picks up the new text.
                         ZenteZoPlugin.Reload();
@@ -176,11 +176,9 @@ namespace ZenteZo.Commands
                 }
 
                 bool commandExists = Permissions.GetCommandByName(commandName) != null;
-                // A permission name that maps to Disabled is treated as invalid. Because the
-                // variable is named "permission level is not default", Disabled looks like the
-                // fallback for unknown names, which would also make an explicit "Disabled" be
-                // rejected here.
-                bool permissionLevelIsNotDefault = Permissions.GetPermissionLevelByName(permissionLevel) != Permissions.PermissionGroup.Disabled;
+                // A permission name that maps to NotInFile, the fallback for unknown names, is
+                // treated as invalid.
+                bool permissionLevelIsNotDefault = Permissions.GetPermissionLevelByName(permissionLevel) != Permissions.PermissionGroup.NotInFile;
 
                 // The permission level is checked before the command's existence, so when both are
                 // wrong only the permission error is shown.

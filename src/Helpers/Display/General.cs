@@ -70,7 +70,7 @@ namespace ZenteZo.Helpers.Display
                 string tagName = specialTag.Title;
                 // An owner tag with no custom name, or one shorter than 2 characters, shows
                 // "Server Owner" instead of the raw title.
-                if (specialTag.Title == "serverowner" && specialTag.CustomName == string.Empty || specialTag.Title == "serverowner" && (specialTag.CustomName == null || specialTag.CustomName.Length < 2))
+                if (specialTag.Title.Equals("serverowner", System.StringComparison.OrdinalIgnoreCase) && (specialTag.CustomName == null || specialTag.CustomName.Length < 2))
                 {
                     tagName = "Server Owner";
                 }
