@@ -289,9 +289,7 @@ namespace ZenteZo.Commands
         [ChatCommand("welbeto-sameIP", "Checks if there are characters sharing same IP Address.", ChatAuthorizationLevel.User)]
         public static void CommandWelbetoCheckSameIP(User user)
         {
-            // This uses the permission key of welbeto-IP, not its own name, so anyone allowed to
-            // look up one IP may also run this.
-            string cmd = "welbeto-IP";
+            string cmd = "welbeto-sameIP";
             if (Permissions.CanRunCommand(user, cmd))
             {
                 Permissions.CommandAllowed(user, cmd);

@@ -37,7 +37,7 @@ namespace ZenteZo.EventListeners.Timers
                 catch (Exception e)
                 {
                     ZenteZoPlugin.timerMsgsEnabled = false;
-                    Helpers.Display.Errors.ErrorConsoleSavingData("Scheduled Messages Module", e, true);
+                    Helpers.Display.Errors.ErrorConsoleSavingData("Timer Messages Module", e, true);
                 }
             }
             if (a)
