@@ -614,7 +614,7 @@ namespace ZenteZo
 		/// </summary>
 		public void OnPostEnable()
 		{
-			GeoLoc.CreateIPLogFolder();
+			GeoLoc.CreateIPLogFolder(false);
 
 			Updates.CheckCmdUpdates(Updates.updatedAddedCommands);
 

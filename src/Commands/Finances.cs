@@ -16,6 +16,9 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
+using General = ZenteZo.Helpers.General;
+using Shortcuts = ZenteZo.Helpers.Shortcuts;
+using Display = ZenteZo.Helpers.Display;
 
 namespace ZenteZo.Commands
 {

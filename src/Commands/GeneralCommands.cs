@@ -7,6 +7,8 @@ using ZenteZo.Entities;
 using ZenteZo.Helpers;
 using ZenteZo.Helpers.Display;
 using ZenteZo.Helpers.Shortcuts;
+using Shortcuts = ZenteZo.Helpers.Shortcuts;
+using General = ZenteZo.Helpers.Display.General;
 
 namespace ZenteZo.Commands
 {

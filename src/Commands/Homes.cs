@@ -8,6 +8,7 @@ using ZenteZo.Entities;
 using ZenteZo.Helpers;
 using ZenteZo.Depository;
 using Eco.Gameplay.Systems.TextLinks;
+using Display = ZenteZo.Helpers.Display;
 
 
 namespace ZenteZo.Commands

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 using ZenteZo.Helpers;
 using ZenteZo.Helpers.Shortcuts;
-using Eco.Gameplay.Legislation.Laws;
+using Display = ZenteZo.Helpers.Display;
 using Eco.Gameplay.Players;
 using Eco.Gameplay.Systems.Chat;
 using Eco.Simulation.Time;

@@ -8,6 +8,8 @@ using System;
 using System.Linq;
 using System.Text;
 using BanType = ZenteZo.Depository.Defaults.BanType;
+using Shortcuts = ZenteZo.Helpers.Shortcuts;
+using Display = ZenteZo.Helpers.Display;
 
 namespace ZenteZo.Commands
 {

@@ -1,5 +1,4 @@
 using Eco.Gameplay.Systems.Chat;
-using static ZenteZo.Depository.AllLogFiles;
 using ZenteZo.Helpers;
 using ZenteZo.Helpers.Display;
 using ZenteZo.Helpers.Shortcuts;
@@ -15,6 +14,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using static ZenteZo.Helpers.Players;
 using static ZenteZo.Helpers.ErrorCheckers;
+using General = ZenteZo.Helpers.General;
 
 namespace ZenteZo.Commands
 {

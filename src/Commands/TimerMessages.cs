@@ -9,7 +9,7 @@ using ZenteZo.Entities;
 using ZenteZo.Helpers;
 using ZenteZo.Helpers.Display;
 using ZenteZo.Helpers.Shortcuts;
-using ZenteZo.Patches;
+using Shortcuts = ZenteZo.Helpers.Shortcuts;
 using Eco.Gameplay;
 
 namespace ZenteZo.Commands

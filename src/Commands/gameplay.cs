@@ -13,6 +13,8 @@ using Eco.WorldGenerator;
 using ZenteZo.Depository;
 using ZenteZo.Entities;
 using ZenteZo.Helpers;
+using Shortcuts = ZenteZo.Helpers.Shortcuts;
+using Display = ZenteZo.Helpers.Display;
 
 namespace ZenteZo.Commands
 {

@@ -123,7 +123,7 @@ namespace ZenteZo.Depository
         public static void DisplayDefaultVersionAndName()
         {
             // The four writes make up one console line; only the last one ends the line.
-            Text.Write(ConsoleColor.Yellow, true, "Running", false);
+            Text.Write(true, ConsoleColor.Yellow, "Running", false);
             Text.Write(false, ConsoleColor.DarkGreen, " ZenteZo ", false);
             Text.Write(false, ConsoleColor.Yellow, "version ", false);
             Text.WriteLine(false, ConsoleColor.DarkGreen, versionString, false);
@@ -238,7 +238,8 @@ namespace ZenteZo.Depository
             Mute,
             WoodChopping,
             Mining,
-            Claiming
+            Claiming,
+            None
         }
     }
 }

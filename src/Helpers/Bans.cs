@@ -3,11 +3,8 @@ using Eco.Gameplay.Economy;
 using Eco.Gameplay.Players;
 using Eco.Shared.Utils;
 using ZenteZo.Depository;
-using ZenteZo.Depository.Defaults;
+using static ZenteZo.Depository.Defaults;
 using ZenteZo.Entities;
-using ZenteZo.Global;
-using ZenteZo.Helpers.Debug;
-using ZenteZo.Helpers.Debug.HelperErrors;
 using ZenteZo.Helpers.Display;
 using ZenteZo.Helpers.Shortcuts;
 using System;
@@ -68,9 +65,9 @@ namespace ZenteZo.Helpers
                 {
                     tempBans.TempBansList.Remove(ban);
 
-                    // Block bans also lift the user's SLG and Steam IDs from the server blacklist.
+                    // Bans of type Ban also lift the user's SLG and Steam IDs from the server blacklist.
                     // Other ban types only leave the list.
-                    if (ban.Type == BanType.Block)
+                    if (ban.Type == BanType.Ban)
                     {
                         User user = ban.User;
                         if (user != null)

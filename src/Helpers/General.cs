@@ -8,8 +8,6 @@ using ZenteZo.Helpers.Display;
 using System.Linq;
 using System.Text.RegularExpressions;
 using ZenteZo.Entities;
-using ZenteZo.Deposit;
-using ZenteZo.Storage;
 
 namespace ZenteZo.Helpers
 {

@@ -3,7 +3,6 @@ using ZenteZo.Depository;
 using ZenteZo.Entities;
 using ZenteZo.Helpers.Display;
 using ZenteZo.Helpers.Shortcuts;
-using ZenteZo.Helpers.Tags;
 using ZenteZo.Properties;
 using System;
 using System.Collections.Generic;
@@ -230,7 +229,7 @@ namespace ZenteZo.Helpers
             }
             catch (Exception ex)
             {
-                Errors.ErrorConsole("Unable to get server titles.", ex.Message);
+                Errors.ErrorConsole("Unable to get server titles.", null, ex.Message);
             }
 
 

@@ -831,7 +831,7 @@ namespace ZenteZo.Helpers
                     {
                         // A failure here is only logged. The check below then reports the leftover
                         // file.
-                        Errors.ErrorConsole("Unable to update obsolete file.", e.Message, null);
+                        Errors.ErrorConsole("Unable to update obsolete file.", null, e.Message);
                     }
                 }
                 // This is checked again after the attempt. The file still exists only if the

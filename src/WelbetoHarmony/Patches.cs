@@ -15,7 +15,7 @@ using Eco.Shared.Operations.Models;
 using Eco.Shared.Services;
 using Eco.Shared.Utils;
 using Eco.Simulation.Time;
-using Harmony;
+using HarmonyLib;
 using ZenteZo.Entities;
 using ZenteZo.Helpers;
 using ZenteZo.Helpers.Display;
@@ -29,6 +29,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Errors = ZenteZo.Helpers.Display.Errors;
 using Text = ZenteZo.Helpers.Shortcuts.Text;
+using General = ZenteZo.Helpers.Display.General;
 
 
 namespace ZenteZo.WelbetoHarmony
@@ -37,7 +38,7 @@ namespace ZenteZo.WelbetoHarmony
     {
         public static void ApplyPatches()
         {
-            var harmony = HarmonyInstance.Create("com.eco.mods.zentezo");
+            var harmony = new Harmony("com.eco.mods.zentezo");
             harmony.PatchAll(Assembly.GetExecutingAssembly());
         }
 

@@ -3,6 +3,7 @@ using Eco.Shared.Utils;
 using ZenteZo.Entities;
 using ZenteZo.Helpers;
 using Shortcuts = ZenteZo.Helpers.Shortcuts;
+using BanType = ZenteZo.Depository.Defaults.BanType;
 using System;
 using System.Globalization;
 using System.Linq;
