@@ -3,12 +3,12 @@ using ZenteZo.Entities;
 
 namespace ZenteZo.Depository
 {
-	/// <summary>
-	/// Storage object for the staff tags and the title tags.
-	/// </summary>
-	public class ChatTagsStorage
-	{
-		public List<ChatTagSpecial> SpecialTags = new List<ChatTagSpecial>();
-		public List<ChatTag> ChatTags = new List<ChatTag>();
-	}
+    /// <summary>
+    /// Storage object for the staff tags and the title tags.
+    /// </summary>
+    public class ChatTagsStorage
+    {
+        public List<ChatTagSpecial> SpecialTags = new List<ChatTagSpecial>();
+        public List<ChatTag> ChatTags = new List<ChatTag>();
+    }
 }

@@ -3,16 +3,16 @@ using ZenteZo.Entities;
 
 namespace ZenteZo.Depository
 {
-	/// <summary>
-	/// Storage object for marriages.
-	/// </summary>
-	public class MarriagesStorage
-	{
-		public List<Marriage> Marriages = new List<Marriage>();
+    /// <summary>
+    /// Storage object for marriages.
+    /// </summary>
+    public class MarriagesStorage
+    {
+        public List<Marriage> Marriages = new List<Marriage>();
 
-		public MarriagesStorage(List<Marriage> marriages)
-		{
-			this.Marriages = marriages;
-		}
-	}
+        public MarriagesStorage(List<Marriage> marriages)
+        {
+            this.Marriages = marriages;
+        }
+    }
 }

@@ -7,11 +7,11 @@ namespace ZenteZo.Helpers.Shortcuts;
 /// </summary>
 public static class UI
 {
-	/// <summary>
-	/// Asks the user's client to toggle the named panel, so it shows fresh values.
-	/// </summary>
-	public static void ToggleUI(string uiName, User user)
-	{
-		user.Player.RPC("ToggleUI", user.Client, uiName);
-	}
+    /// <summary>
+    /// Asks the user's client to toggle the named panel, so it shows fresh values.
+    /// </summary>
+    public static void ToggleUI(string uiName, User user)
+    {
+        user.Player.RPC("ToggleUI", user.Client, uiName);
+    }
 }
