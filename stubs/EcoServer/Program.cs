@@ -69,7 +69,11 @@ namespace EcoServer
 			if (colon > 0 && (space < 0 || colon < space))
 			{
 				User sender = Find(line.Substring(0, colon));
-				ChatManager.Obj.SendMessage(sender, line.Substring(colon + 1).Trim());
+				string text = line.Substring(colon + 1).Trim();
+				ChatManager.Obj.SendMessage(sender, text);
+				// Commands run on the thread pool; a short pause keeps piped lines in order.
+				if (text.StartsWith("/"))
+					Thread.Sleep(300);
 				return null;
 			}
 
