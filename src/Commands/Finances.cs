@@ -684,7 +684,7 @@ namespace ZenteZo.Commands
                 if (hasMintingRights)
                 {
                     Shortcuts.Chat.SendPlayerConf(user, true, Shortcuts.Text.Con(targetUser.UILink(), " has minting rights, no need to grant them again!"));
-                    Shortcuts.Text.WriteLine(Shortcuts.Text.Con($"User ", user.Name, " has minting rights, no need to grant them again!"));
+                    Shortcuts.Text.WriteLine(Shortcuts.Text.Con($"User ", targetUser.Name, " has minting rights, no need to grant them again!"));
                     return;
                 }
                     
@@ -785,7 +785,7 @@ namespace ZenteZo.Commands
                 if (!hasMintingRights)
                 {
                     Shortcuts.Chat.SendPlayerConf(user, true, Shortcuts.Text.Con(targetUser.UILink(), " does not have minting rights, no need to revoke them!"));
-                    Shortcuts.Text.WriteLine(Shortcuts.Text.Con($"User ", user.Name, " does not have minting rights, no need to revoke them!"));
+                    Shortcuts.Text.WriteLine(Shortcuts.Text.Con($"User ", targetUser.Name, " does not have minting rights, no need to revoke them!"));
                     return;
                 }
 

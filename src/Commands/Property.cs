@@ -198,7 +198,7 @@ namespace ZenteZo.Commands
             return;
         }
 
-        [ChatCommand("welbeto-RemoveFromDeed", "Adds user from current deed")]
+        [ChatCommand("welbeto-RemoveFromDeed", "Removes user from current deed")]
         public static void CommandWelbetoRemoveFromDeed(User user, User username)
         {
             var command = "welbeto-RemoveFromDeed";

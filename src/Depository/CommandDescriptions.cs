@@ -216,7 +216,7 @@ namespace ZenteZo.Depository
         public const string CommandWelbetoResetJobLevel = "Resets skill level to starting state / unlearns it.";
         public const string CommandWelbetoResetTalents = "Resets Talents and allows to select them again.";
         public const string CommandWelbetoAddToDeed = "Adds user to current deed";
-        public const string CommandWelbetoRemoveFromDeed = "Adds user from current deed";
+        public const string CommandWelbetoRemoveFromDeed = "Removes user from current deed";
         public const string CommandWelbetoRepairAllRooms = "Repairs all broken rooms. Warning: Heavy load on server!";
         public const string CommandWelbetoUnclaimAbandoned = "Unclaim plots across the world where the owner hasn't logged in for X days";
         public const string CommandWelbetoSetTimerMsg = "Sets new timer message.";

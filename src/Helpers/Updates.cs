@@ -198,7 +198,7 @@ namespace ZenteZo.Helpers
             {
                 CommandName = "welbeto-RemoveFromDeed",
                 PermissionLevel = Permissions.PermissionGroup.Admin,
-                Description = "Adds user from current deed"
+                Description = "Removes user from current deed"
             },
             new Command
             {

@@ -146,7 +146,7 @@ namespace ZenteZo.EventListeners.Timers
                     // Only online users of a ban type other than None are told their ban ended;
                     // others are deactivated silently.
                     if (Players.IsOnline(i.OwnerId) && i.Type != BanType.None)
-                        Shortcuts.Chat.SendPlayerConf(i.User, false, $"Your {i.Name} has expired expired. You can start {i.Action} again!");
+                        Shortcuts.Chat.SendPlayerConf(i.User, false, $"Your {i.Name} has expired. You can start {i.Action} again!");
                 }
             }
             if (b)

@@ -253,7 +253,7 @@ namespace ZenteZo.Helpers.Display
 			Skill skill = Skills.GetSkillFromType(skillAsType);
 			string userMsg1 = user + " doesn't know skill " + skill.UILink();
 			string logLine1 = user.Name + " doesn't know skill " + skill.DisplayName;
-			Error(user, cmd, logLine1, userMsg1);
+			Error(user, cmd, logLine1, null, userMsg1);
 		}
 
 		public static void ErrorMultipleSkills(User user, string cmd, string skill)
