@@ -753,7 +753,7 @@ namespace ZenteZo.Commands
                 {
                     // An amount must be above 0.1 and at most 10000. For example, 0.1 itself is
                     // rejected and 10000 is accepted.
-                    if (amount > 0.1 && amount <= 10000)
+                    if (amount > 0.1f && amount <= 10000)
                     {
                         try
                         {
@@ -798,7 +798,7 @@ namespace ZenteZo.Commands
                 ZenteZo.Depository.UserHomesStorage hsettings = ZenteZoPlugin.PluginSettings.Get<ZenteZo.Depository.UserHomesStorage>("HomeTeleportModule");
                 // The calorie cost uses the same range as the currency fee: above 0.1 and up to
                 // 10000.
-                if (amount > 0.1 && amount <= 10000)
+                if (amount > 0.1f && amount <= 10000)
                 {
                     try
                     {

@@ -262,9 +262,10 @@ namespace ZenteZo.Commands
                                     Helpful2.SendPlayerConf(user, false, "User's <color=yellow>ISP</color> is located in: <color=yellow>", dataObject.CountryName, "</color>", " City: <color=yellow>", dataObject.CityName, "</color>", " Region: <color=yellow>", dataObject.RegionName, "</color>"," Timezone: <color=yellow>", dataObject.TimeZone, "</color>");
                                     return;
                                 }
-                                // This error says basic information was delivered, but no address
-                                // line is sent on this path.
+                                // Without location data only the basic information, the address,
+                                // is delivered.
                                 Errors.Error(user, cmd, "Geolocation data unavailable at this time. Only basic information delivered.");
+                                Helpful2.SendPlayerConf(user, false, "The IP Address of user: ", userToCheck.UILink(), " is: ", "<color=yellow>", ip, "</color>");
                                 return;
                             }
                             Helpful2.SendPlayerConf(user, false, "Detailed connection and IP info is disabled for local addresses pools.");

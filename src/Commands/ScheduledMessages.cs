@@ -302,6 +302,9 @@ namespace ZenteZo.Commands
                 // exception handler after the save has already happened.
                 ZenteZoPlugin.scheduledMessagesList.Find(a => a.Title == foundMe.Title).Hour = hour;
                 ZenteZoPlugin.scheduledMessagesList.Find(a => a.Title == foundMe.Title).Minutes = minutes;
+                // The initializer works out the trigger time and the time left again from the new
+                // hour and minutes on its next pass.
+                ZenteZoPlugin.scheduledMessagesList.Find(a => a.Title == foundMe.Title).Initiated = false;
 
 
                 // Here hour and minutes are not zero-padded, so 9 and 5 display as "9:5", while

@@ -137,8 +137,7 @@ internal class ChatTagsHelper
 
     /// <summary>
     /// Adds any missing built-in staff tags, then a tag for each title that is not blocked. Titles
-    /// are compared ignoring case, so nothing is added twice. The file is saved and reloaded only
-    /// when at least one title exists.
+    /// are compared ignoring case, so nothing is added twice. The file is then saved and reloaded.
     /// </summary>
     public static void SetChatTags()
     {
@@ -174,10 +173,10 @@ internal class ChatTagsHelper
                     Display.Errors.ErrorConsoleTagIsRestricted(title.Name);
                 }
             }
-            
-            Files.SaveChatTagSettings(storage);
-            Relays.ChatTagsReload();
         }
+
+        Files.SaveChatTagSettings(storage);
+        Relays.ChatTagsReload();
     }
 
     /// <summary>

@@ -221,11 +221,10 @@ namespace ZenteZo.Helpers
         /// <returns></returns>
         public static List<Title> GetServerTitles()
         {
-            // Returns null rather than an empty list when there are no titles or the collection is
-            // null, so callers must check for null before enumerating.
+            // An empty list when there are no titles, so the title patches can add the first one.
             return TitleManager.Obj.Titles?.Count > 0
                 ? TitleManager.Obj.Titles.Select(t => t.Value).ToList()
-                : null;
+                : new List<Title>();
 
         }
 

@@ -879,6 +879,8 @@ namespace ZenteZo.Helpers
                         // Files named after the settings categories go to the config folder.
                         MoveLegacyFiles(filesToMove, Defaults.configDefaultPath);
                         filesToMove.Clear();
+                        // The steps below read and save the settings, so the moved file is read first.
+                        ((IReloadable)ZenteZoPlugin.PluginSettings).Reload();
                     }
                 }
                 if (obsoleteDirPresent)
@@ -1017,6 +1019,9 @@ namespace ZenteZo.Helpers
             // equal names keep their relative order.
             List<Command> alphabeticOrdered = ZenteZoPlugin.CommandPermissions.Get<PermissionsStorage>("CommandsModule").PermissionLevels.OrderBy(c => c.CommandName).ToList();
             PermissionsStorage pStorage = new PermissionsStorage(alphabeticOrdered);
+            // The running list takes the sorted order too, since the level lookup takes the first
+            // name that contains the command (welbeto-MotdShow before welbeto-MotdShowInChat).
+            ZenteZoPlugin.commandsWithLevelsList = alphabeticOrdered;
 
             Files.SaveCommandPermissions(pStorage);
         }

@@ -1,6 +1,6 @@
 // Stand-in for the game server's items, skills and talents (Eco.Gameplay.Items, Eco.Gameplay.Skills)
 // and the mod kit's player set-up (Eco.ModKit.Statics): a handful of skills, one of them a root skill,
-// listed in Item.AllItems, and per-user skill and talent sets.
+// one whose name is part of another's, listed in Item.AllItems, and per-user skill and talent sets.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +13,7 @@ namespace Eco.Gameplay.Items
 	public class Item
 	{
 		/// <summary>Every known item; the skills are in the group "Skills".</summary>
-		public static IEnumerable<Item> AllItems { get; } = new Item[] { new SurvivalSkill(), new MiningSkill(), new LoggingSkill(), new CarpentrySkill() };
+		public static IEnumerable<Item> AllItems { get; } = new Item[] { new SurvivalSkill(), new MiningSkill(), new LoggingSkill(), new CarpentrySkill(), new CookingSkill(), new AdvancedCookingSkill() };
 
 		public string Group { get; protected set; }
 		public Type Type => GetType();
@@ -64,6 +64,8 @@ namespace Eco.Gameplay.Skills
 	public class MiningSkill : Skill { public MiningSkill() : base(false, false, typeof(MiningSweepingHandsTalent), typeof(MiningLuckyBreakTalent)) { } }
 	public class LoggingSkill : Skill { public LoggingSkill() : base(false, false, typeof(LoggingCleanupTalent)) { } }
 	public class CarpentrySkill : Skill { public CarpentrySkill() : base(false, true, typeof(CarpentryParallelTalent)) { } }
+	public class CookingSkill : Skill { public CookingSkill() : base(false, false) { } }
+	public class AdvancedCookingSkill : Skill { public AdvancedCookingSkill() : base(false, false) { } }
 
 	public class SkillTree
 	{

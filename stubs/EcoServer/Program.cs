@@ -25,10 +25,22 @@ namespace EcoServer
 	{
 		public static void Main()
 		{
-			Boot();
+			// The users and the black list of an earlier run in this folder.
+			UserManager.LoadConfig();
+			try
+			{
+				Boot();
+			}
+			catch (Exception e)
+			{
+				// The plug-in has printed its own report above; the host only says that it stopped.
+				Console.WriteLine("ZenteZo could not be loaded: " + e.Message);
+				Environment.Exit(1);
+			}
 			string line;
 			while ((line = Console.ReadLine()) != null)
 				Run(line);
+			UserManager.Obj.SaveConfig();
 			// The plug-in's own threads never end.
 			Environment.Exit(0);
 		}
@@ -68,8 +80,9 @@ namespace EcoServer
 			int space = line.IndexOf(' ');
 			if (colon > 0 && (space < 0 || colon < space))
 			{
-				User sender = Find(line.Substring(0, colon));
 				string text = line.Substring(colon + 1).Trim();
+				// Only commands can come from an offline user (as from the server's console).
+				User sender = text.StartsWith("/") ? Find(line.Substring(0, colon)) : Online(line.Substring(0, colon));
 				ChatManager.Obj.SendMessage(sender, text);
 				// Commands run on the thread pool; a short pause keeps piped lines in order.
 				if (text.StartsWith("/"))
@@ -82,7 +95,7 @@ namespace EcoServer
 			{
 				case "login":
 					User user = UserManager.Login(w[1], w.Skip(2).Contains("admin"), w.Skip(2).FirstOrDefault(a => a.Contains('.')) ?? "127.0.0.1");
-					return $"{user.Name} logged in (id {user.Id}, SteamId {user.SteamId})";
+					return user.LoggedIn ? $"{user.Name} logged in (id {user.Id}, SteamId {user.SteamId})" : $"{user.Name} is banned";
 				case "logout":
 					UserManager.Logout(Find(w[1]));
 					return $"{w[1]} logged out";
@@ -113,22 +126,26 @@ namespace EcoServer
 				case "vehicle":
 					Vehicle vehicle = WorldObjectManager.Place(new Vehicle { OwnerUser = w[1] == "none" ? null : Find(w[1]) }, Find(w.Length > 2 ? w[2] : w[1]).Position);
 					return $"a vehicle at {vehicle.Position.x}, {vehicle.Position.z}";
+				case "contract":
+					return $"contract {string.Join(" ", w.Skip(1))} has id {EconomyManager.Contracts.Add(string.Join(" ", w.Skip(1)))}";
 				case "mint":
 					User minter = Find(w[1]);
 					MintObject mint = WorldObjectManager.Place(new MintObject(CurrencyManager.Obj.Currencies.First(c => c.CurrencyName == w[2])), minter.Position);
 					return mint.Interact(minter.Player) ? $"{minter.Name} minted 1 {w[2]}" : $"{minter.Name} could not mint {w[2]}";
 				case "chop":
-					return PlayerActionFlows.ChopTree(Find(w[1])) ? $"{w[1]} chopped a tree" : $"{w[1]} could not chop the tree";
+					return PlayerActionFlows.ChopTree(Online(w[1])) ? $"{w[1]} chopped a tree" : $"{w[1]} could not chop the tree";
 				case "mine":
-					return PlayerActionFlows.MineBlock(Find(w[1])) ? $"{w[1]} mined a block" : $"{w[1]} could not mine the block";
+					return PlayerActionFlows.MineBlock(Online(w[1])) ? $"{w[1]} mined a block" : $"{w[1]} could not mine the block";
 				case "claim":
-					return PropertyManager.Claim(Find(w[1])) ? $"{w[1]} claimed the plot" : $"{w[1]} could not claim the plot";
+					return PropertyManager.Claim(Online(w[1])) ? $"{w[1]} claimed the plot" : $"{w[1]} could not claim the plot";
 				default:
 					return "unknown line: " + line;
 			}
 		}
 
 		static User Find(string name) => UserManager.FindUserByName(name.Trim()) ?? throw new ArgumentException("no user " + name);
+
+		static User Online(string name) => Find(name) is User user && user.LoggedIn ? user : throw new ArgumentException(name.Trim() + " is not online");
 
 		static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
 	}

@@ -99,8 +99,8 @@ namespace ZenteZo.Tests
 		}
 
 		/// <summary>Runs the start as its own process in <paramref name="folder"/>, with the given
-		/// input, and returns what it printed.</summary>
-		public static string StartProcess(string folder, string input)
+		/// input, and returns what it printed. <paramref name="httpProxy"/>, when given, is the child's http_proxy.</summary>
+		public static string StartProcess(string folder, string input, string httpProxy = null)
 		{
 			var info = new ProcessStartInfo("mono", '"' + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EcoServer.exe") + '"')
 			{
@@ -110,6 +110,8 @@ namespace ZenteZo.Tests
 				RedirectStandardOutput = true,
 				RedirectStandardError = true,
 			};
+			if (httpProxy != null)
+				info.EnvironmentVariables["http_proxy"] = httpProxy;
 			using var process = Process.Start(info);
 			var error = process.StandardError.ReadToEndAsync();
 			process.StandardInput.Write(input);

@@ -58,18 +58,21 @@ namespace ZenteZo.EventListeners.Events
         }
 
         /// <summary>
-        /// Cancels the event when its player has a ban of this type. Returns whether it did.
+        /// Cancels the event when its player has a ban of this type. Returns whether it did. A
+        /// lifted or finished ban stays in the list until the timer's next pass removes it, but
+        /// no longer holds.
         /// </summary>
         static bool Prevent(PlayerEvent evt, BanType type)
         {
             User user = evt.Player.User;
-            if (!Bans.HasActiveBan(type, user))
+            TempBan ban = Bans.GetActiveBan(type, user);
+            if (ban == null || ban.Expired || (ban.Initiated && !ban.Active))
             {
                 return false;
             }
 
             evt.Cancelled = true;
-            Errors.ErrorUserPreventedDueBan(user, evt.GetType().Name, Bans.GetActiveBan(type, user));
+            Errors.ErrorUserPreventedDueBan(user, evt.GetType().Name, ban);
             return true;
         }
     }
