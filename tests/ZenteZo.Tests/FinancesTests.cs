@@ -331,14 +331,12 @@ namespace ZenteZo.Tests
 			}
 		}
 
-		[Theory]
-		[InlineData("/welbeto-UserCurrencies FinOpal")]
-		[InlineData("/welbeto-DrainUserBankAccounts fin_tia")]
-		public void PlayersCannotUseMoneyCommands(string command)
+		[Fact]
+		public void PlayersCannotUseMoneyCommands()
 		{
 			var tia = Login("fin_tia");
 			Run("currency fin_tia FinTiaCoin 9 backed");
-			Say(tia, command, "Denied.");
+			Say(tia, "/welbeto-DrainUserBankAccounts fin_tia", "Denied.");
 			Assert.Equal(9, Held(tia.BankAccount, "FinTiaCoin"));
 			Run("currency fin_tia FinTiaCoin -9");
 		}

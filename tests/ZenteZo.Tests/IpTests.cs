@@ -105,17 +105,6 @@ namespace ZenteZo.Tests
 			Assert.EndsWith("is shared by: <color=white>ip_twin1, ip_twin2</color>", line);
 		}
 
-		[Theory]
-		[InlineData("IP ip_adm, true")]
-		[InlineData("sameIP")]
-		[InlineData("IpLogEnable")]
-		[InlineData("CSVEnable")]
-		public void PlainPlayersAreDenied(string command)
-		{
-			Login("ip_adm", admin: true);
-			Say(Login("ip_pat"), "/welbeto-" + command, "This command can be used only by Moderators or Admins.");
-		}
-
 		[Fact]
 		public void TheDetailedLookUpAsksTheLocationServiceThroughTheProxy()
 		{

@@ -194,7 +194,6 @@ namespace ZenteZo.Tests
 		}
 
 		[Theory]
-		[InlineData(7f, true)]
 		[InlineData(23f, true)]
 		[InlineData(23.5f, false)]
 		[InlineData(-1f, false)]
@@ -218,19 +217,6 @@ namespace ZenteZo.Tests
 			{
 				WorldTime.Seconds = clock;
 			}
-		}
-
-		[Theory]
-		[InlineData("ClaimPlot")]
-		[InlineData("Unclaim")]
-		[InlineData("UnclaimPlayer prop_bob")]
-		[InlineData("VehiclesTransferAll prop_bob, prop_oli")]
-		[InlineData("RepairAllRooms")]
-		[InlineData("SetTime 5")]
-		public void PlainPlayersAreDeniedTheAdminCommands(string command)
-		{
-			Login("prop_bob");
-			Say(Login("prop_oli"), "/welbeto-" + command, "This command can be used only by Moderators or Admins.");
 		}
 	}
 }

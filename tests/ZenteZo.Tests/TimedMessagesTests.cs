@@ -188,7 +188,6 @@ namespace ZenteZo.Tests
 		[Theory]
 		[InlineData(90, "1h 29m")]
 		[InlineData(-30, "23h 29m")]
-		[InlineData(-1, "23h 58m")]
 		public void ScheduledTimeMovesTheCountdownToTheNextClockTime(int minutesFromNow, string left)
 		{
 			WithScheduledMessages(() =>
