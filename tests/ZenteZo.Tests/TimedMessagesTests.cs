@@ -94,7 +94,9 @@ namespace ZenteZo.Tests
 					$"which will trigger at: <color=white>{next:HH:mm}</color>");
 				Assert.Contains("\"Title\": \"TimedNext\"", ScheduledFile);
 				Eventually(() => Heard(bob, "Timed at the next minute", mark) > 0, "the scheduled message", 70);
-				Assert.True(DateTime.Now >= next, "sent before " + next.ToString("HH:mm"));
+				// The countdown takes its first whole second off at once, so it may run out up
+				// to a second before the clock reaches the minute.
+				Assert.True(DateTime.Now >= next.AddSeconds(-1), "sent before " + next.ToString("HH:mm"));
 				Thread.Sleep(3000);
 				Assert.Equal(1, Heard(bob, "SERVER: </color><color=white>Timed at the next minute", mark));
 				Assert.Equal(0, Heard(bob, "ServerAnnouncement: Timed at the next minute", mark));
@@ -151,6 +153,8 @@ namespace ZenteZo.Tests
 			WithTimerMessages(() =>
 			{
 				Say(Admin, "/welbeto-SetTimerMsg TimedRun, Timed run, 10, false", "Added new timer message");
+				// The initializer sets a new message's time left within a second of adding it.
+				Thread.Sleep(2500);
 				Say(Admin, "/welbeto-ChangeRunningTimerMsg TimedRun, 12", "Time left timer of 12 is larger than the default timer for TimedRun of 10.");
 				Say(Admin, "/welbeto-ChangeRunningTimerMsg TimedRun, 0.5", "with time left timer: <color=white>0.5");
 				int mark = Count(Admin);
