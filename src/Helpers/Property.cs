@@ -87,7 +87,8 @@ namespace ZenteZo.Helpers
         }
 
         /// <summary>
-        /// Gives the vehicle to the new owner, whose deed it is put under.
+        /// Gives the vehicle to the new owner and names the deed in the feedback; the game server
+        /// stand-in keeps no link from a vehicle to a deed, so the deed is not otherwise used.
         /// </summary>
         public static void ClaimVehicle(User issuer, User currentOwner, User newOwner, string command, Deed deed, PhysicsWorldObject vehicle, bool feedback)
         {
