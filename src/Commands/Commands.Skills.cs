@@ -496,7 +496,7 @@ namespace ZenteZo.Commands
                                 { // user does not know the skill
                                     // The lookup returned null even after LearnSkill above. The
                                     // issuer is told the skill is unknown.
-                                    Errors.ErrorUserSkillUnknown(user, command, skillType);
+                                    Errors.ErrorUserSkillUnknown(user, command, targetUser, skillType);
                                 }
                             }
                             else
@@ -675,7 +675,7 @@ namespace ZenteZo.Commands
                         else
                         {
                             // The player does not have this skill, so there is nothing to reset.
-                            Errors.ErrorUserSkillUnknown(user, command, skillType);
+                            Errors.ErrorUserSkillUnknown(user, command, targetUser, skillType);
                         }
                     }
                     else

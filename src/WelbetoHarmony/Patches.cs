@@ -127,9 +127,8 @@ namespace ZenteZo.WelbetoHarmony
                                 {
                                     hasID = registrar.GetByName(text);
                                 }
-                                // A null is added here even when the lookup fails, and a user
-                                // found by the fallback is appended as a second entry. One
-                                // parameter can then take up two slots in the list.
+                                // A null is added here even when the lookup fails; a user
+                                // found by the fallback then takes its slot.
                                 list.Add(hasID);
                                 if (hasID == null)
                                 {
@@ -137,8 +136,9 @@ namespace ZenteZo.WelbetoHarmony
                                     // The fallback also tries users by ID or name before the
                                     // command is rejected.
                                     User user2 = (int.TryParse(array[num], out result2)) ? UserManager.FindUserByID(result2) : UserManager.FindUserByName(array[num]);
-                                    list.Add(user2);
-                                    if (user2 == null)
+                                    list[list.Count - 1] = user2;
+                                    // A user where another type is wanted counts as not found.
+                                    if (!parameterType.IsInstanceOfType(user2))
                                     {
                                         user.Player.SendTemporaryError(Localizer.Do($"Could not find {registrar.StoredTypeName} with name or ID '{array[num]}'"));
                                         __instance.ShowHelp(commandName, user);

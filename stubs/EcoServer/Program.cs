@@ -8,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Asphalt;
+using Eco.Core.Plugins.Interfaces;
 using Eco.Gameplay.Economy;
 using Eco.Gameplay.LegislationSystem.Titles;
 using Eco.Gameplay.Objects;
@@ -27,9 +28,10 @@ namespace EcoServer
 		{
 			// The users and the black list of an earlier run in this folder.
 			UserManager.LoadConfig();
+			IServerPlugin plugin = null;
 			try
 			{
-				Boot();
+				plugin = (IServerPlugin)Boot();
 			}
 			catch (Exception e)
 			{
@@ -37,6 +39,8 @@ namespace EcoServer
 				Console.WriteLine("ZenteZo could not be loaded: " + e.Message);
 				Environment.Exit(1);
 			}
+			// The host shows each loaded plug-in with its status.
+			Console.WriteLine($"> {plugin}: {plugin.GetStatus()}");
 			string line;
 			while ((line = Console.ReadLine()) != null)
 				Run(line);

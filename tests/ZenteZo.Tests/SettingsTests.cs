@@ -251,6 +251,7 @@ namespace ZenteZo.Tests
 		[InlineData("/welbeto-Help maybe", "Value 'maybe' is not valid for property 'alphabetical'")]
 		[InlineData("/welbeto-Mute settings_nobody, 1, 0", "Could not find User with name or ID 'settings_nobody'")]
 		[InlineData("/welbeto-AddAccountUser settings_nosuch, settings_bob", "Could not find BankAccount with name or ID 'settings_nosuch'")]
+		[InlineData("/welbeto-UnclaimAbandoned 30, true, settings_bob", "Could not find Title with name or ID 'settings_bob'")]
 		[InlineData("/welbeto-Mute settings_bob, ?", null)]
 		public void AMissingOrInvalidValueShowsTheErrorAndTheHelp(string line, string error)
 		{

@@ -146,7 +146,7 @@ namespace ZenteZo.Tests
 		public void ResetJobOfAnUnknownOrAmbiguousSkillChangesNothing()
 		{
 			var jo = Target("skills_jo");
-			Say(Admin, "/welbeto-ResetJob skills_jo, Logging, false", "doesn't know skill Logging");
+			Say(Admin, "/welbeto-ResetJob skills_jo, Logging, false", "ERROR</color> skills_jo doesn't know skill Logging");
 			Say(Admin, "/welbeto-ResetJob skills_jo, ook, false", "Skill string: ook returns multiple skills");
 			Assert.Equal(0, jo.SpecialtyPoints);
 		}

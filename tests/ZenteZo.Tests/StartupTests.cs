@@ -2,14 +2,13 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Resources;
-using Eco.Core.Plugins.Interfaces;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using static ZenteZo.Tests.Server;
 
 namespace ZenteZo.Tests
 {
-	/// <summary>Jobs 1, 2 and 43: the start-up files, the config migration and the status string.
+	/// <summary>Jobs 1, 2 and 43: the start-up files, the config migration and the status line.
 	/// Each test runs the start as its own process in a fresh folder.</summary>
 	public class StartupTests
 	{
@@ -31,6 +30,7 @@ namespace ZenteZo.Tests
 			string output = StartProcess(folder, "login startup_ann\nstartup_ann: /welbeto-Rules\n");
 
 			Assert.Contains("Running ZenteZo version 1.8.12", output);
+			Assert.Contains("> ZenteZo: 1.8.12", output);
 			Assert.Contains("Server owner functionality disabled in settings.", output);
 			foreach (string name in new[] { "Config/Settings.json", "Config/CommandPermissions.json", "Config/TimerMessages.json", "Config/ScheduledMessages.json",
 				"Config/ChatTags.json", "Storage/RulesAccepts.json", "Storage/MintingRights.json", "Storage/TempBans.json", "Storage/Marriages.json" })
@@ -150,14 +150,6 @@ namespace ZenteZo.Tests
 
 			output = StartProcess(folder, "");
 			Assert.Contains("All commands in config up to date.", output);
-		}
-
-		[Fact]
-		public void StatusIsTheVersion()
-		{
-			IServerPlugin plugin = new ZenteZoPlugin();
-			Assert.Equal("1.8.12", plugin.GetStatus());
-			Assert.Equal("ZenteZo", plugin.ToString());
 		}
 	}
 }

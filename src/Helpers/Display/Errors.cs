@@ -246,13 +246,13 @@ namespace ZenteZo.Helpers.Display
 			Error(user, cmd, logLine1);
 		}
 
-		public static void ErrorUserSkillUnknown(User user, string cmd, Type skillAsType)
+		public static void ErrorUserSkillUnknown(User user, string cmd, User targetUser, Type skillAsType)
 		{
 			// skillAsType is resolved to a Skill here so it can give both a chat link and a plain
 			// display name.
 			Skill skill = Skills.GetSkillFromType(skillAsType);
-			string userMsg1 = user + " doesn't know skill " + skill.UILink();
-			string logLine1 = user.Name + " doesn't know skill " + skill.DisplayName;
+			string userMsg1 = targetUser + " doesn't know skill " + skill.UILink();
+			string logLine1 = targetUser.Name + " doesn't know skill " + skill.DisplayName;
 			Error(user, cmd, logLine1, null, userMsg1);
 		}
 
