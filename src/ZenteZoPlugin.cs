@@ -200,6 +200,7 @@ namespace ZenteZo
 		public static readonly object chatLogFileWriterLocker = new object();
 		public static readonly object tempBansLocker = new object();
 		public static readonly object inactivePlayersDumpLocker = new object();
+		public static readonly object rulesAcceptsLocker = new object();
 
 		/// <summary>
 		/// Stored JSON default string in local file

@@ -60,10 +60,9 @@ namespace ZenteZo.Commands
 
                 UserManager.OnlineUsers.ForEach(p =>
                 {
-                    // The raw message is used as the format string with the player name as its
-                    // argument, so a "{0}" in the message becomes each recipient's name.
-                    // Unbalanced braces in the message may make the format step fail.
-                    p.Player.PopupOKBoxLoc(FormattableStringFactory.Create(message, p.Name));
+                    // A "{0}" in the message becomes each recipient's name; other braces are
+                    // shown as typed.
+                    p.Player.PopupOKBoxLoc(FormattableStringFactory.Create("{0}", message.Replace("{0}", p.Name)));
                 });
             }
             else { Permissions.CommandRejected(user, permName); }
@@ -104,7 +103,7 @@ namespace ZenteZo.Commands
                 // Only an online player can be shown a pop-up.
                 if (UserManager.OnlineUsers.ToList().Contains(targetPlayer))
                 {
-                    targetPlayer.Player.PopupOKBoxLoc(FormattableStringFactory.Create(message, targetPlayer.Name));
+                    targetPlayer.Player.PopupOKBoxLoc(FormattableStringFactory.Create("{0}", message.Replace("{0}", targetPlayer.Name)));
                 }
                 else
                 {

@@ -93,8 +93,8 @@ namespace ZenteZo.Commands
                                 // ForceAddLaw enacts the law without a vote.
                                 Eco.Gameplay.Legislation.Laws.ForceAddLaw(lawTitle, lawDescription, root, null, null, null, government, laws);
 
-                                // Get enacted law
-                                var issuedLaw = Eco.Gameplay.Legislation.Laws.AllNonFailedLaws.FirstOrDefault(l => l.Title == lawTitle);
+                                // Get enacted law, the newest of that title
+                                var issuedLaw = Eco.Gameplay.Legislation.Laws.AllNonFailedLaws.LastOrDefault(l => l.Title == lawTitle);
 
                                 // Format message
                                 string msg = $"{user} has just enacted " + issuedLaw.UILink();
@@ -104,8 +104,8 @@ namespace ZenteZo.Commands
 
                                 // Send law chat msg to every player on server.
                                 Chat.SendAll(msg);
-                                // issuedLaw is looked up by title, so an earlier law with the same
-                                // title, meaning the same currency, could be the one returned.
+                                // issuedLaw is looked up by title; the last match is the law just
+                                // enacted, not an earlier one for the same currency.
                                 Text.WriteLine(Text.Con(user.Name, " has just enacted ", issuedLaw.Title), true, Log.LogType.Info);
                             }
 

@@ -693,9 +693,9 @@ namespace ZenteZo.Commands
                 // branch.
                 if (Players.IsOnline(user))
                 {
-                    // The question text is used as the format string, with the caller's name as an
-                    // argument.
-                    confirmation = await user.Player.PopupConfirmBoxLoc(FormattableStringFactory.Create(questionConfirmUser, user.Name));
+                    // The question text is the format's argument, so braces in a name are shown as
+                    // typed.
+                    confirmation = await user.Player.PopupConfirmBoxLoc(FormattableStringFactory.Create("{0}", questionConfirmUser));
                 }
                 if (confirmation)
                 {
@@ -791,7 +791,7 @@ namespace ZenteZo.Commands
 
                 if (Players.IsOnline(user))
                 {
-                    confirmation = await user.Player.PopupConfirmBoxLoc(FormattableStringFactory.Create(questionConfirmUser, user.Name));
+                    confirmation = await user.Player.PopupConfirmBoxLoc(FormattableStringFactory.Create("{0}", questionConfirmUser));
                 }
                 if (confirmation)
                 {

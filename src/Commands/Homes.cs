@@ -77,12 +77,12 @@ namespace ZenteZo.Commands
             {
                 Permissions.CommandAllowed(user, command);
                 // All settings flags are copied before the null check further down, so this method
-                // reads the settings once at the start of the call.
-                bool hasTimer = ZenteZoPlugin.userHomesSettings.TimerEnabled;
-                bool needsCalories = ZenteZoPlugin.userHomesSettings.CostCaloriesEnabled;
+                // reads the settings once at the start of the call; missing settings read as off.
+                bool hasTimer = ZenteZoPlugin.userHomesSettings?.TimerEnabled ?? false;
+                bool needsCalories = ZenteZoPlugin.userHomesSettings?.CostCaloriesEnabled ?? false;
                 float totalCost = 0;
                 float cost = default(float);
-                bool needsCoins = ZenteZoPlugin.userHomesSettings.CostGlobalCurrencyEnabled;
+                bool needsCoins = ZenteZoPlugin.userHomesSettings?.CostGlobalCurrencyEnabled ?? false;
                 bool hasGlobalCurrency = Financial.AnyIsGlobalCurrency();
                 Currency currency = null;
                 BankAccount userAccount = user.BankAccount;
@@ -758,8 +758,9 @@ namespace ZenteZo.Commands
                         try
                         {
                             // The new amount is applied to the loaded settings, which GoHome reads
-                            // when it charges the fee.
+                            // when it charges the fee, and to the copy that is saved.
                             ZenteZoPlugin.userHomesSettings.CostGlobalCurrencyAmount = amount;
+                            hsettings.CostGlobalCurrencyAmount = amount;
                             ZenteZo.Helpers.Files.SaveHomeTeleportSettings(hsettings);
                             ZenteZo.Helpers.Shortcuts.Chat.SendPlayerConf(user, true, new string[]
                             {
@@ -803,8 +804,9 @@ namespace ZenteZo.Commands
                     try
                     {
                         // GoHome reads the calorie cost from the loaded settings both when
-                        // checking the stomach and when deducting calories.
+                        // checking the stomach and when deducting calories; the saved copy gets it too.
                         ZenteZoPlugin.userHomesSettings.CostCaloriesAmount = amount;
+                        hsettings.CostCaloriesAmount = amount;
                         ZenteZo.Helpers.Files.SaveHomeTeleportSettings(hsettings);
                         ZenteZo.Helpers.Shortcuts.Chat.SendPlayerConf(user, true, new string[]
                         {

@@ -5,6 +5,7 @@ using ZenteZo.Depository;
 using ZenteZo.Entities;
 using ZenteZo.Helpers;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using BanType = ZenteZo.Depository.Defaults.BanType;
@@ -52,9 +53,9 @@ namespace ZenteZo.Commands
                     return;
                 }
 
-                // Rejects a request where neither value is positive, so a zero-length or fully
-                // negative duration never reaches the expiry math.
-                if (hours <= 0 && minutes <= 0)
+                // Rejects a request whose total is not positive, so a zero-length or negative
+                // duration never reaches the expiry math.
+                if (hours * 60 + minutes <= 0)
                 {
                     Display.Errors.Error(user, _cmdName, "<color=yellow>Hours</color> and <color=yellow>minutes</color> cannot be both zero. " +
                         "Either minutes or hours must be specified.");
@@ -165,7 +166,7 @@ namespace ZenteZo.Commands
                     return;
                 }
 
-                if (hours <= 0 && minutes <= 0)
+                if (hours * 60 + minutes <= 0)
                 {
                     Display.Errors.Error(user, _cmdName, "<color=yellow>Hours</color> and <color=yellow>minutes</color> cannot be both zero. " +
                         "Either minutes or hours must be specified.");
@@ -254,7 +255,7 @@ namespace ZenteZo.Commands
                     return;
                 }
 
-                if (hours <= 0 && minutes <= 0)
+                if (hours * 60 + minutes <= 0)
                 {
                     Display.Errors.Error(user, _cmdName, "<color=yellow>Hours</color> and <color=yellow>minutes</color> cannot be both zero. " +
                         "Either minutes or hours must be specified.");
@@ -342,7 +343,7 @@ namespace ZenteZo.Commands
                     return;
                 }
 
-                if (hours <= 0 && minutes <= 0)
+                if (hours * 60 + minutes <= 0)
                 {
                     Display.Errors.Error(user, _cmdName, "<color=yellow>Hours</color> and <color=yellow>minutes</color> cannot be both zero. " +
                         "Either minutes or hours must be specified.");
@@ -432,7 +433,7 @@ namespace ZenteZo.Commands
                     return;
                 }
 
-                if (hours <= 0 && minutes <= 0)
+                if (hours * 60 + minutes <= 0)
                 {
                     Display.Errors.Error(user, _cmdName, "<color=yellow>Hours</color> and <color=yellow>minutes</color> cannot be both zero. " +
                         "Either minutes or hours must be specified.");
@@ -729,8 +730,10 @@ namespace ZenteZo.Commands
                 Permissions.CommandAllowed(user, _cmdName);
 
                 // Entries are sorted by remaining time, so within each group below the rows run
-                // from the shortest time left to the longest.
-                var bansperUser = ZenteZoPlugin.tempBans.TempBansList.OrderBy(a => a.TimeLeft).ToList();
+                // from the shortest time left to the longest. The copy is taken under the lock
+                // that guards changes to the list.
+                List<TempBan> bansperUser;
+                lock (ZenteZoPlugin.tempBansLocker) bansperUser = ZenteZoPlugin.tempBans.TempBansList.OrderBy(a => a.TimeLeft).ToList();
                 // One header is built per distinct ban name. Sorting before the set collapses
                 // duplicates, so each ban kind shows once however many players carry it.
                 var names = bansperUser.Select(b => b.Name).OrderBy(a => a).ToHashSet();

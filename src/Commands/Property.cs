@@ -480,7 +480,7 @@ namespace ZenteZo.Commands
                 }
                 catch (Exception ex)
                 {
-                    Errors.ErrorUnableUnclaim(user, command, ex);
+                    Errors.ErrorUnableClaim(user, command, ex);
                 }
                 return;
             }
@@ -524,7 +524,7 @@ namespace ZenteZo.Commands
                     // issuer sees both the success message and the error.
                     Helpers.Shortcuts.Chat.SendPlayerConf(user, true,
                         Text.Con("Changed the owner of the deed: ",plot.Deed.UILinkContent(),
-                        " from ",old.UILink()," to new owner ",(newOwner ?? user).UILink()));
+                        " from ",old?.UILink()," to new owner ",(newOwner ?? user).UILink()));
 
                     try
                     {

@@ -161,7 +161,7 @@ namespace ZenteZo.Commands
                 {
                     // The command waits here until the player answers the dialog. Only a Yes
                     // answer leads to the ID being stored.
-                    choice = await user.Player.PopupConfirmBoxLoc(FormattableStringFactory.Create(message, user.Name));
+                    choice = await user.Player.PopupConfirmBoxLoc(FormattableStringFactory.Create("{0}", message));
                 }
 
                 if (choice)
@@ -170,12 +170,17 @@ namespace ZenteZo.Commands
                     {
                         // This is a read-modify-write of the stored module. The ID is added and
                         // the list sorted, and the list is then written back under the same key so
-                        // the change is kept.
-                        var temp = ZenteZoPlugin.RulesAccepts.Get<RulesAcceptsStorage>("RulesAcceptsModule");
-                        temp.AcceptedInternalIDs.Add(ReturnInternalId(user));
-                        // The list is kept in sorted order after every insert.
-                        temp.AcceptedInternalIDs.Sort();
-                        ZenteZoPlugin.RulesAccepts.Set("RulesAcceptsModule", temp);
+                        // the change is kept. It runs under one lock and adds the ID only if no
+                        // earlier dialog answered Yes while this one was open.
+                        lock (ZenteZoPlugin.rulesAcceptsLocker)
+                        {
+                            var temp = ZenteZoPlugin.RulesAccepts.Get<RulesAcceptsStorage>("RulesAcceptsModule");
+                            if (!temp.AcceptedInternalIDs.Contains(ReturnInternalId(user)))
+                                temp.AcceptedInternalIDs.Add(ReturnInternalId(user));
+                            // The list is kept in sorted order after every insert.
+                            temp.AcceptedInternalIDs.Sort();
+                            ZenteZoPlugin.RulesAccepts.Set("RulesAcceptsModule", temp);
+                        }
                         Chat.SendPlayerConf(user, true, succeeded);
 
                         if (IsOnline(user))

@@ -338,8 +338,9 @@ namespace ZenteZo.Commands
                 var theTimerMessage = ZenteZoPlugin.TimerMessages.Get<TimerMessageStorage>("TimerMessagesModule").TimerMsgsList.FirstOrDefault(a => a.Title == foundMe.Title);
                 // Minutes are converted to milliseconds, e.g. 1.5 becomes 90000.
                 theTimerMessage.TimeLeft = newTimeLeft * 60000;
-
-                // There is no Set call here, so this change is not written back to storage.
+                // The running list is changed too, so the running timer counts down from the new
+                // time. There is no Set call here, so this change is not written back to storage.
+                ZenteZoPlugin.timerMessagesList.Find(a => a.Title == foundMe.Title).TimeLeft = newTimeLeft * 60000;
                 Shortcuts.Chat.SendPlayerConf(user, true, "Changed time left timer for message: <color=white>", foundMe.Title, "</color>, with time left timer: <color=white>", newTimeLeft.ToString(), "</color>");
                 Text.WriteLine(Text.Con(user.Name, "changed running timer for timer message: ", foundMe.Title), ignoreEnabled: true, Log.LogType.Info);
             }

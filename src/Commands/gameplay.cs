@@ -130,6 +130,12 @@ namespace ZenteZo.Commands
                     return;
                 }
 
+                if ( user == playerToMarry )
+                {
+                    Display.Errors.Error ( user, cmd, "You cannot marry yourself!" );
+                    return;
+                }
+
                 // Both players must be unmarried before any popup is shown. The proposer is
                 // checked first, so if both are married only the proposer's state is reported.
                 if ( GameplayHelper.IsMarried ( user ) || GameplayHelper.IsMarried ( playerToMarry ) )
@@ -156,7 +162,7 @@ namespace ZenteZo.Commands
                 // The proposer confirms first. The target's online state is checked only after
                 // this popup returns, because the await can take a long time and the target may
                 // leave meanwhile.
-                if ( await user.Player.PopupConfirmBoxLoc ( FormattableStringFactory.Create ( prompt, user.Name ) ) )
+                if ( await user.Player.PopupConfirmBoxLoc ( FormattableStringFactory.Create ( "{0}", prompt ) ) )
                 {
                     if ( !Players.IsOnline ( playerToMarry ) )
                     {
@@ -166,8 +172,15 @@ namespace ZenteZo.Commands
 
                     // The marriage is recorded only if the target accepts. A refusal sends the
                     // proposer an error and changes nothing.
-                    if ( await playerToMarry.Player.PopupConfirmBoxLoc ( FormattableStringFactory.Create ( pleaseConfirmReciever, user.Name ) ) )
+                    if ( await playerToMarry.Player.PopupConfirmBoxLoc ( FormattableStringFactory.Create ( "{0}", pleaseConfirmReciever ) ) )
                     {
+                        // Either player may have married someone else while the popups were open.
+                        if ( GameplayHelper.IsMarried ( user ) || GameplayHelper.IsMarried ( playerToMarry ) )
+                        {
+                            Display.Errors.ErrorAlreadyMarried ( user, cmd, GameplayHelper.IsMarried ( user ) ? user : playerToMarry );
+                            return;
+                        }
+
                         var marriages = ZenteZoPlugin.marriagesSettings;
                         // The date is stored as a Windows file time rendered as a string. For
                         // example, 133000000000000000 (100-nanosecond ticks since 1601) is parsed
@@ -256,7 +269,7 @@ namespace ZenteZo.Commands
                 }
                 else
                 {
-                    if ( await user.Player.PopupConfirmBoxLoc ( FormattableStringFactory.Create ( prompt, user.Name ) ) )
+                    if ( await user.Player.PopupConfirmBoxLoc ( FormattableStringFactory.Create ( "{0}", prompt ) ) )
                     {
                         var marriage = GameplayHelper.GetMarriage ( user );
 

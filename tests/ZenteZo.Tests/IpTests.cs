@@ -103,6 +103,17 @@ namespace ZenteZo.Tests
 			Login("ip_solo", ip: "192.0.2.56");
 			string line = Say(Admin, "/welbeto-sameIP", "The IP Address <color=yellow>192.0.2.55</color>");
 			Assert.EndsWith("is shared by: <color=white>ip_twin1, ip_twin2</color>", line);
+
+			// The command checks its own permission entry, not that of welbeto-IP.
+			Say(Admin, "/welbeto-SetPermission welbeto-IP, User", "permission level has been changed");
+			try
+			{
+				Say(Login("ip_plain"), "/welbeto-sameIP", "Denied.</color> This command can be used only by Moderators or Admins.");
+			}
+			finally
+			{
+				Say(Admin, "/welbeto-SetPermission welbeto-IP, Moderator", "permission level has been changed");
+			}
 		}
 
 		[Fact]
