@@ -80,15 +80,14 @@ namespace ZenteZo.Helpers
                                 bool steamIdRemoved = false;
                                 bool slgIdRemoved = false;
 
-                                // The presence check ignores case but List.Remove matches exactly.
-                                // An entry stored in other casing is then reported removed yet
-                                // stays.
+                                // The presence check ignores case, so the entry removed is the one
+                                // found, whatever its casing.
                                 if (hasSlgId && UserManager.Config.BlackList.Any(i => i.Equals(user.SlgId, StringComparison.OrdinalIgnoreCase)))
                                 {
                                     slgIdRemoved = true;
                                     try
                                     {
-                                        UserManager.Config.BlackList.Remove(user.SlgId);
+                                        UserManager.Config.BlackList.Remove(UserManager.Config.BlackList.First(i => i.Equals(user.SlgId, StringComparison.OrdinalIgnoreCase)));
                                     }
                                     catch (Exception oops)
                                     {
@@ -100,7 +99,7 @@ namespace ZenteZo.Helpers
                                     steamIdRemoved = true;
                                     try
                                     {
-                                        UserManager.Config.BlackList.Remove(user.SteamId);
+                                        UserManager.Config.BlackList.Remove(UserManager.Config.BlackList.First(i => i.Equals(user.SteamId, StringComparison.OrdinalIgnoreCase)));
                                     }
                                     catch (Exception oops)
                                     {

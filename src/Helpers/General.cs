@@ -320,6 +320,8 @@ namespace ZenteZo.Helpers
                 return ZenteZoPlugin.MintingRights.Get<MintingRightsStorage>("MintingRightsModule");
             if (moduleType == ModuleTypes.MotdModule)
                 return ZenteZoPlugin.PluginSettings.Get<MotdStorage>("MotdModule");
+            if (moduleType == ModuleTypes.RulesModule)
+                return ZenteZoPlugin.PluginSettings.Get<RulesStorage>("RulesModule");
             if (moduleType == ModuleTypes.RulesAcceptsModule)
                 return ZenteZoPlugin.RulesAccepts.Get<RulesAcceptsStorage>("RulesAcceptsModule");
             if (moduleType == ModuleTypes.ScheduledMessagesModule)

@@ -145,7 +145,7 @@ namespace ZenteZo.Helpers
             if (IsOnline(targetUser))
             {               
                 var informMessage = ("<color=#50C878>ZenteZo</color><br><color=#ffff00>Relog</color> is needed due to " + reason + "<br> <color=#ffff00>Kicking you</color> in 10 seconds.");
-                targetUser.Player.PopupOKBoxLoc(FormattableStringFactory.Create(informMessage, targetUser.Name));
+                targetUser.Player.PopupOKBoxLoc(FormattableStringFactory.Create("{0}", informMessage));
                 await Task.Delay(10000);
                 try
                 {

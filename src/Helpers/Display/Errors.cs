@@ -117,12 +117,13 @@ namespace ZenteZo.Helpers.Display
 
 		public static void ErrorConsoleSavingData(string file,  Exception ex, bool lockWriteThread = false)
 		{
-			ErrorConsole("There was an error saving data to your config files: " + file, null, ex.Message);
+			if (!lockWriteThread)
+				ErrorConsole("There was an error saving data to your config files: " + file, null, ex.Message);
 
 			if(lockWriteThread)
 				lock (ZenteZoPlugin.threadConsoleWriterLocker)
 				{
-					ErrorConsole("There was an error saving data to your config files.");
+					ErrorConsole("There was an error saving data to your config files: " + file, null, ex.Message);
 				}
 		}
 
@@ -149,7 +150,8 @@ namespace ZenteZo.Helpers.Display
 			string firstText = "There was an error when starting thread " + threadName + ". Refer to the message below for details.";
 			string secondText = ex.Message;
 
-			ErrorConsole(firstText, null, ex.Message);
+			if (!lockWriteThread)
+				ErrorConsole(firstText, null, ex.Message);
 
 			if (lockWriteThread)
 				lock (ZenteZoPlugin.threadConsoleWriterLocker)
@@ -440,7 +442,7 @@ namespace ZenteZo.Helpers.Display
 			{
 				string logLine1 = "Cannot find any vehicles belonging to user " + targetUser.UILink();
 				string logLine2 = "Cannot find any vehicles belonging to user " + targetUser.Name;
-				Error(user, cmd, logLine2, logLine1);
+				Error(user, cmd, logLine2, null, logLine1);
 			}
 			else
 			{
@@ -456,7 +458,7 @@ namespace ZenteZo.Helpers.Display
 			string logLine1 = "Cannot find any vehicles belonging to user " + targetUser.UILink() + " on this spot. Try getting closer!";
 			string logLine2 = "Cannot find any vehicles belonging to user " + targetUser.Name + " on this spot.Try getting closer!";
 
-			Error(user, cmd, logLine2, logLine1);
+			Error(user, cmd, logLine2, null, logLine1);
 		}
 
 		public static void ErrorMultipleChatTags(User user, string cmd, string tagName)

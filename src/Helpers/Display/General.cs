@@ -82,7 +82,7 @@ namespace ZenteZo.Helpers.Display
                     tagName = specialTag.CustomName;
                 }
 
-                if (showInChat && specialTag.ShowTagInChat)
+                if (showInChat && !showInTooltip && specialTag.ShowTagInChat)
                 {
                     string tagStr = Text.Con("[", "<color=", specialTag.Color, ">", tagName, "</color>]");
                     tagNames.Add(tagStr);
@@ -104,13 +104,13 @@ namespace ZenteZo.Helpers.Display
 
                 foreach (ChatTag tag in tagsList)
                 {
-                    // When both flags are true, each tag is added twice, once in tooltip form and
-                    // once in chat form.
+                    // When both flags are true, only the tooltip form is added, since the
+                    // tooltip wins below.
                     if (showInTooltip && tag.ShowTagInTooltip)
                     {
                         tagNames.Add($"<size=21><color={tag.Color}>{tag.Title}</color></size>");
                     }
-                    if (showInChat && tag.ShowTagInChat)
+                    if (showInChat && !showInTooltip && tag.ShowTagInChat)
                     {
                         tagNames.Add(Text.Con("[", "<color=", tag.Color, ">", tag.Title, "</color>]"));
                     }
