@@ -63,10 +63,10 @@ namespace ZenteZo
 		{
 			try
 			{
-				// This is a substring match, not equality. The first config entry whose name
-				// contains the command wins. When nothing matches, Find returns null and the
-				// .PermissionLevel access throws, which the catch turns into NotInFile.
-				return ZenteZoPlugin.commandsWithLevelsList.Find(s => s.CommandName.Contains(command, StringComparison.OrdinalIgnoreCase)).PermissionLevel;
+				// The config entry whose name equals the command, in any case, wins. When nothing
+				// matches, Find returns null and the .PermissionLevel access throws, which the
+				// catch turns into NotInFile.
+				return ZenteZoPlugin.commandsWithLevelsList.Find(s => s.CommandName.Equals(command, StringComparison.OrdinalIgnoreCase)).PermissionLevel;
 			}
 			catch (Exception)
 			{

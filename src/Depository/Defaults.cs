@@ -82,7 +82,7 @@ namespace ZenteZo.Depository
         /// <summary>
         /// Header prepended to server announcements.
         /// </summary>
-        public const string AnnouncementHeader = "<size=24><color=#FFFF00>[SERVER ANNOUNCEMENT]: </size></color>";
+        public const string AnnouncementHeader = "<size=24><color=#FFFF00>[SERVER ANNOUNCEMENT]: </color></size>";
 
         /// <summary>
         /// Name of toolbox default home location, when user sets home for just /home

@@ -221,10 +221,19 @@ namespace ZenteZo.WelbetoHarmony
                     }
                 }
                 // The command runs on a pool thread and the prefix returns false, so the game's
-                // own InvokeCommand never runs. Exceptions from the command are not seen here.
-                Task.Run(delegate
+                // own InvokeCommand never runs. An exception from the command, or from the task
+                // of an async command, is reported to the user and the log.
+                Task.Run(async delegate
                 {
-                    method.Invoke(null, list.ToArray());
+                    try
+                    {
+                        if (method.Invoke(null, list.ToArray()) is Task task)
+                            await task;
+                    }
+                    catch (Exception)
+                    {
+                        Errors.ErrorCommandLogic(user, commandName);
+                    }
                 });
                 return false;
             }
@@ -578,7 +587,8 @@ namespace ZenteZo.WelbetoHarmony
                 string doesNotHaveMintingRights = ZenteZo.Helpers.Shortcuts.Text.Con("User ", userToCheck.UILink(), " <color=red>DOES NOT</color> have <color=yellow>minting rights</color>.");
                 ControllerHashSet<StatusElement> statusesHashset = worldObject.GetComponent<StatusComponent>().Statuses;
                 // A new status element is created on every call, and the old one goes away only
-                // through the text match in UpdateExistingStatuses.
+                // through the text match in UpdateExistingStatuses; one left without a message
+                // is removed.
                 StatusElement statusElement = worldObject.GetComponent<StatusComponent>().CreateStatusElement();
                 bool mintObjectEnabled = worldObject.Enabled;
                 bool mintHasAccess = Helpers.Players.HasMintingRights(userToCheck);
@@ -636,6 +646,7 @@ namespace ZenteZo.WelbetoHarmony
                         }
                         return false;
                     }
+                    statusesHashset.Remove(statusElement);
                     return true;
                 }
                 return true;

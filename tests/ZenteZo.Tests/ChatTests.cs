@@ -31,7 +31,7 @@ namespace ZenteZo.Tests
 			int mark = Count(gone);
 
 			Say(ann, "/welbeto-Announce Hi", "Denied.");
-			Say(admin, "/welbeto-Announce Hello everyone", "[SERVER ANNOUNCEMENT]: </size></color><size=24>Hello everyone</size>", ann);
+			Say(admin, "/welbeto-Announce Hello everyone", "[SERVER ANNOUNCEMENT]: </color></size><size=24>Hello everyone</size>", ann);
 			Say(admin, "/welbeto-AnnouncePopUp Big news", "ServerAnnouncement: Big news", ann);
 			Say(admin, "/welbeto-AnnouncePopUpOK Hi {0}", "Hi chat_ann_ann", ann);
 			WaitMessage(admin, "Hi chat_ann_admin");

@@ -68,7 +68,8 @@ namespace ZenteZo.Tests
 			}
 		}
 
-		/// <summary>Job 4, and a command missing from the file (NotInFile) is refused to everyone.</summary>
+		/// <summary>Job 4, and a command missing from the file (NotInFile) is refused to everyone, even
+		/// where a longer command's name begins with its own.</summary>
 		[Fact]
 		public void ReloadReadsTheFilesAgain()
 		{
@@ -79,11 +80,13 @@ namespace ZenteZo.Tests
 			{
 				JObject permissions = JObject.Parse(original);
 				permissions["CommandsModule"]["PermissionLevels"].First(c => (string)c["CommandName"] == "welbeto-ShowLog").Remove();
+				permissions["CommandsModule"]["PermissionLevels"].First(c => (string)c["CommandName"] == "welbeto-MotdShow").Remove();
 				File.WriteAllText(PermissionsFile, permissions.ToString());
 				Say(cid, "/welbeto-ShowLog", "This command is disabled.");
 
 				Say(admin, "/welbeto-Reload", "<color=#FFFF00>Completed!</color> Configuration has been reloaded from the files.");
 				Say(cid, "/welbeto-ShowLog", "Denied.</color> This command was not included in the config file.");
+				Say(cid, "/welbeto-MotdShow", "Denied.</color> This command was not included in the config file.");
 				Say(admin, "/welbeto-ShowLog", "Denied.</color> This command was not included in the config file.");
 			}
 			finally

@@ -113,8 +113,8 @@ namespace ZenteZo.EventListeners.Timers
             if (b)
             {
 
-                //Get a list of non-initiated Temps
-                var temps = init.FindAll(tb => tb.Initiated == false);
+                //Get a list of non-initiated Temps, leaving out the stored ones just found expired
+                var temps = init.FindAll(tb => tb.Initiated == false && tb.Expired == false);
                 //For each set Initiated
                 temps.ForEach(tb => tb.Initiated = true);
                 temps.ForEach(tb => tb.Active = true);
