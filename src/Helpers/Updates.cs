@@ -1019,8 +1019,7 @@ namespace ZenteZo.Helpers
             // equal names keep their relative order.
             List<Command> alphabeticOrdered = ZenteZoPlugin.CommandPermissions.Get<PermissionsStorage>("CommandsModule").PermissionLevels.OrderBy(c => c.CommandName).ToList();
             PermissionsStorage pStorage = new PermissionsStorage(alphabeticOrdered);
-            // The running list takes the sorted order too, since the level lookup takes the first
-            // name that contains the command (welbeto-MotdShow before welbeto-MotdShowInChat).
+            // The running list takes the sorted order too, as the file now holds it.
             ZenteZoPlugin.commandsWithLevelsList = alphabeticOrdered;
 
             Files.SaveCommandPermissions(pStorage);
