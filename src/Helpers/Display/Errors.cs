@@ -117,14 +117,7 @@ namespace ZenteZo.Helpers.Display
 
 		public static void ErrorConsoleSavingData(string file,  Exception ex, bool lockWriteThread = false)
 		{
-			if (!lockWriteThread)
-				ErrorConsole("There was an error saving data to your config files: " + file, null, ex.Message);
-
-			if(lockWriteThread)
-				lock (ZenteZoPlugin.threadConsoleWriterLocker)
-				{
-					ErrorConsole("There was an error saving data to your config files: " + file, null, ex.Message);
-				}
+			ErrorConsole("There was an error saving data to your config files: " + file, null, ex.Message, lockWriteThread);
 		}
 
 		/// <summary>
